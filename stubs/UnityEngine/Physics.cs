@@ -65,7 +65,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static List<Collider> Colliders() => Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
@@ -153,11 +153,12 @@ namespace UnityEngine
                 body.velocity += gravity * Time.deltaTime;
                 Vector3 motion = body.velocity * Time.deltaTime;
                 var solid = body.gameObject.components.OfType<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger);
-                Vector3 moved = solid != null ? Sweep(solid, motion) : motion;
                 if (solid == null)
                 {
                     body.transform.position += motion;
+                    continue;
                 }
+                Vector3 moved = Sweep(solid, motion);
                 for (int i = 0; i < 3; i++)
                 {
                     if (Math.Abs(moved[i] - motion[i]) > 1e-6f)
