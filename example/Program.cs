@@ -27,12 +27,10 @@ for (string line; (line = Console.ReadLine()) != null;)
     }
     Input.axes.Clear();
     axes.ForEach(a => Input.axes[a[0]] = float.Parse(a[1]));
+    // The engine clears the buttons after each frame, so they are down on the line's first frame only.
+    Input.buttons.UnionWith(words.Skip(1).Where(w => !w.Contains('=')));
     for (int frame = 0; frame < frames; frame++)
     {
-        if (frame == 0)
-        {
-            Input.buttons.UnionWith(words.Skip(1).Where(w => !w.Contains('=')));
-        }
         Engine.Frame();
     }
     Console.WriteLine($"== {Time.time:F2}s, scene {SceneManager.GetActiveScene().buildIndex}");
