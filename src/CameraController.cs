@@ -26,9 +26,9 @@ public class CameraController : MonoBehaviour
                                              penguin1.position.z + (penguin2.position.z - penguin1.position.z) / 2);
 
 
-        // The camera moves halfway from its start toward the midpoint, but on x the division by -2
-        // moves it the opposite way: start x 0, midpoint x 5 gives -2.5.
-        followTransform.position = new Vector3(originalPos.x + (lookTransform.position.x - originalPos.x) / - 2, 
+        // The camera moves halfway from its start toward the midpoint: start x 0, midpoint x 5
+        // gives 2.5.
+        followTransform.position = new Vector3(originalPos.x + (lookTransform.position.x - originalPos.x) / 2, 
                                                originalPos.y + (lookTransform.position.y - originalPos.y) / 2,
                                                originalPos.z + (lookTransform.position.z - originalPos.z) / 2);
     }

@@ -121,9 +121,9 @@ public class Piece : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        // Enter and exit are ignored while held, so the list holds whoever was near at pickup
-        // time.
-        if (other.CompareTag("Player") && !pickedUp)
+        // Enter is ignored while held and so is the holder's exit, so the holder stays in the list
+        // until the drop.
+        if (other.CompareTag("Player") && (!pickedUp || other.GetComponent<PenguinController>() != GetPenguinHolder()))
         {
             nearbyPlayers.Remove(other.GetComponent<PenguinController>());
 

@@ -38,11 +38,11 @@ public class Spawner : MonoBehaviour
                                                             Random.Range(-spawnArea.y / 2, spawnArea.y / 2),
                                                             Random.Range(-spawnArea.z / 2, spawnArea.z / 2));
 
-        // If the spot is blocked it tries again by recursion, so an area blocked everywhere never
-        // ends.
+        // If the spot is blocked it tries another spot on the next frame, so an area blocked
+        // everywhere waits until a spot is free.
         if(Physics.CheckSphere(spawnPos, checkRadious,checkMask))
         {
-            Spawn();
+            Invoke("Spawn", 0);
             return;
         }
 

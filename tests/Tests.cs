@@ -118,6 +118,7 @@ public class Jobs
     public void APickedUpPieceFollowsTheHolderAndIsThrownForwardAndUp()
     {
         Game();
+        Player(2).transform.position = new Vector3(-2.5f, 0, 2.5f);
         var piece = Drop(new Vector3(-4, 0.75f, 1.5f));
         Run(0.1f, "Pickup_P1");
         Assert.False(piece.GetComponent<BoxCollider>().enabled);
@@ -129,6 +130,8 @@ public class Jobs
         Assert.True(piece.transform.position.x > holder.x + 0.3f && piece.transform.position.y > holder.y);
         Run(2);
         Assert.Equal(0.75f, piece.transform.position.y, 2);
+        Run(0.1f, "Pickup_P2");
+        Assert.False(piece.CheckIfPickedUp());
     }
 
     [Fact]
@@ -175,6 +178,13 @@ public class Jobs
             Assert.Equal(colours[(int)piece.GetPiece()], ColourOf(piece));
             Assert.Same(MeshesOf(piece.GetPiece())[(int)piece.GetFamily()], MeshOf(piece));
         }
+        var blocker = new GameObject("Blocker") { layer = 9 };
+        blocker.AddComponent<BoxCollider>().size = new Vector3(20, 4, 14);
+        Run(2.2f);
+        Assert.Equal(2, Engine.objects.Count(o => o.GetComponent<Piece>() != null));
+        UnityEngine.Object.Destroy(blocker);
+        Run(0.1f);
+        Assert.True(Engine.objects.Count(o => o.GetComponent<Piece>() != null) > 2);
     }
 
     [Fact]
@@ -262,7 +272,7 @@ public class Jobs
         Run(0.5f, "Horizontal_P1=1", "Vertical_P2=1");
         var look = Find("CameraLook").transform.position;
         Assert.Equal((Player(1).transform.position + Player(2).transform.position) / 2, look);
-        Assert.Equal(new Vector3(-look.x / 2, 6 + look.y / 2, -6 + look.z / 2), Camera.main.transform.position);
+        Assert.Equal(new Vector3(look.x / 2, 6 + look.y / 2, -6 + look.z / 2), Camera.main.transform.position);
     }
 
     [Fact]

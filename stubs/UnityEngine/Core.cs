@@ -136,6 +136,8 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.routines.RemoveAll(r => r.body == routine);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.repeats.Add(new Engine.Repeat { owner = this, method = methodName, next = Engine.now + time, rate = repeatRate });
+        public void Invoke(string methodName, float time) =>
+            Engine.repeats.Add(new Engine.Repeat { owner = this, method = methodName, next = Engine.now + time, once = true });
     }
 
     public class WaitForSeconds
@@ -148,7 +150,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal class Routine { public MonoBehaviour owner; public IEnumerator body; public int frame; public double wake; }
-        internal class Repeat { public MonoBehaviour owner; public string method; public double next; public float rate; }
+        internal class Repeat { public MonoBehaviour owner; public string method; public double next; public float rate; public bool once; }
 
         public static Action[] scenes;
         public static readonly List<GameObject> objects = new List<GameObject>();
@@ -199,6 +201,10 @@ namespace UnityEngine
                 else if (r.next <= now + 1e-6 && r.owner.gameObject.activeInHierarchy)
                 {
                     r.next += r.rate;
+                    if (r.once)
+                    {
+                        repeats.Remove(r);
+                    }
                     Call(r.owner, r.method);
                 }
             }
