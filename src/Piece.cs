@@ -35,16 +35,13 @@ public class Piece : MonoBehaviour
 
 
         // Random type over every RobotPieces value, 0 to 4.
-        int randomPiece = Enum.GetValues(typeof(RobotPieces)).Length;
-        int rNum = UnityEngine.Random.Range(0, randomPiece);
-        typeOfPiece = (RobotPieces)rNum;
+        int pieceTypeCount = Enum.GetValues(typeof(RobotPieces)).Length;
+        typeOfPiece = (RobotPieces)UnityEngine.Random.Range(0, pieceTypeCount);
 
 
-        // The family range uses RobotPieces' count of 5 and an exclusive top of 4, giving 0 to 3,
-        // which matches the four families.
-        int randomFamily = Enum.GetValues(typeof(RobotPieces)).Length;
-        int rNum2 = UnityEngine.Random.Range(0, randomFamily-1);
-        family = (RobotFamilies)rNum2;
+        // Random family over every RobotFamilies value, 0 to 3.
+        int familyCount = Enum.GetValues(typeof(RobotFamilies)).Length;
+        family = (RobotFamilies)UnityEngine.Random.Range(0, familyCount);
         int familyIndex = (int)family;
 
         
