@@ -38,22 +38,22 @@ public class Robot : MonoBehaviour
                 return;
             }
 
-            int color = 0;
+            int familyIndex = 0;
 
             // Maps the family to the mesh list index, in the same order as RobotInfo's lists.
             switch(piece.GetFamily())
             {
                 case RobotFamilies.Bear:
-                    color = 0;
+                    familyIndex = 0;
                     break;
                 case RobotFamilies.Lynx:
-                    color = 1;
+                    familyIndex = 1;
                     break;
                 case RobotFamilies.Orca:
-                    color = 2;
+                    familyIndex = 2;
                     break;
                 case RobotFamilies.Walrus:
-                    color = 3;
+                    familyIndex = 3;
                     break;
                 default:
                     Debug.LogError("ERROR?!?!?!?");
@@ -75,7 +75,7 @@ public class Robot : MonoBehaviour
                         // Copies the piece's colour, which encodes its type, onto the robot part.
                         robotBody.GetChild(lArmIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
 
-                        robotBody.GetChild(lArmIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.arms[color];
+                        robotBody.GetChild(lArmIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.arms[familyIndex];
                         
 
                         hasLArm = true;
@@ -83,7 +83,7 @@ public class Robot : MonoBehaviour
                     else
                     {
                         robotBody.GetChild(rArmIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
-                        robotBody.GetChild(rArmIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.arms[color];
+                        robotBody.GetChild(rArmIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.arms[familyIndex];
                         hasRArm = true;
                     }
                     break;
@@ -96,13 +96,13 @@ public class Robot : MonoBehaviour
                     if (hasRLeg)
                     {
                         robotBody.GetChild(lLegIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
-                        robotBody.GetChild(lLegIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.legs[color];
+                        robotBody.GetChild(lLegIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.legs[familyIndex];
                         hasLLeg = true;
                     }
                     else
                     {
                         robotBody.GetChild(rLegIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
-                        robotBody.GetChild(rLegIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.legs[color];
+                        robotBody.GetChild(rLegIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.legs[familyIndex];
                         hasRLeg = true;
                     }
                     break;
@@ -114,7 +114,7 @@ public class Robot : MonoBehaviour
 
                     robotBody.GetChild(headIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
 
-                    robotBody.GetChild(headIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.heads[color];
+                    robotBody.GetChild(headIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.heads[familyIndex];
 
 
                     hasHead = true;
@@ -125,7 +125,7 @@ public class Robot : MonoBehaviour
                         return;
                     }
                     robotBody.GetChild(torsoIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
-                    robotBody.GetChild(torsoIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.torsos[color];
+                    robotBody.GetChild(torsoIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.torsos[familyIndex];
                     hasTorso = true;
                     break;
                 case RobotPieces.Pelvis:
@@ -134,7 +134,7 @@ public class Robot : MonoBehaviour
                         return;
                     }
                     robotBody.GetChild(pelvisIndex).GetComponent<Renderer>().material.SetColor("_BaseColor", other.GetComponentInChildren<Renderer>().material.GetColor("_BaseColor"));
-                    robotBody.GetChild(pelvisIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.pelves[color];
+                    robotBody.GetChild(pelvisIndex).GetComponent<MeshFilter>().mesh = RobotInfo.instance.pelves[familyIndex];
                     hasPelvis = true;
                     break;
                 default:
