@@ -13,7 +13,7 @@ public class LookAt : MonoBehaviour
     private void LateUpdate()
     {
         // Keeps this object's own height so it only turns around the vertical axis.
-        Vector3 temp = new Vector3(target.position.x, transform.position.y, target.position.z);
-        transform.LookAt(temp);
+        Vector3 flatTarget = new Vector3(target.position.x, transform.position.y, target.position.z);
+        transform.LookAt(flatTarget);
     }
 }
