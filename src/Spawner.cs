@@ -48,7 +48,7 @@ public class Spawner : MonoBehaviour
 
         // The piece appears spawnHeight above the checked spot and falls in with a random
         // rotation.
-        GameObject newPiece = Instantiate(prefab,spawnPos + (Vector3.up*spawnHeight),Random.rotation)  ;
+        Instantiate(prefab,spawnPos + (Vector3.up*spawnHeight),Random.rotation);
     }
 
     private void OnDrawGizmosSelected()
